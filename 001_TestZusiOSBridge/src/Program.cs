@@ -17,9 +17,10 @@ namespace TestZusiOSBridge
 
         static void Main(string[] args)
         {
+            XmlConfigurator.Configure();
             TimeTables.Init();
 
-            foreach (var file in Directory.EnumerateFiles(@"C:\Users\Public\Documents\Zusi3\Timetables", "*.zda", SearchOption.AllDirectories))
+            foreach (var file in Directory.EnumerateFiles(BridgeServiceProvider.ZusiDataPath + "Timetables", "*.zda", SearchOption.AllDirectories))
             {
                 var filename = Path.GetFileNameWithoutExtension(file);
                 // These .zda files are not announcement files, so they are skipped; the name

@@ -1,6 +1,7 @@
 using System.ServiceProcess;
 using System.IO.Compression;
 
+[assembly: log4net.Config.XmlConfigurator]
 
 
 namespace ZusiOSBridge

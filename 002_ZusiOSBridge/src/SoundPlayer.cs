@@ -329,7 +329,7 @@ namespace ZusiOSBridge
                 GetInstance().Dispose();
             }
         }
-        public static void PlaySound(String soundFile, bool break_current)
+        public static void PlaySound(String soundFile, bool break_current = false)
         {
             GetInstance().PlaySound_impl(soundFile, MAX_VOLUME, -1, break_current);
         }

@@ -28,9 +28,12 @@ namespace ZusiOSBridge
             }
             return sb.ToString().Replace("\\\\", "\\");
         }
+        /// <summary>
+        /// A drive letter path, or one from the root ('/') as Mono gives them.
+        /// </summary>
         public static bool IsFullPath(String path)
         {
-            return !String.IsNullOrEmpty(path) && path.Length >= 2 && path[1] == ':';
+            return !String.IsNullOrEmpty(path) && (path[0] == '/' || path.Length >= 2 && path[1] == ':');
         }
         /// <summary>
         /// Throws on an empty string because Last needs at least one character.

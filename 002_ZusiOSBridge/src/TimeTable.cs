@@ -144,7 +144,7 @@ namespace ZusiOSBridge
         private List<TimeTable> _timeTables = new List<TimeTable>();
         private TimeTable GetTimeTableByFile_impl(string filename)
         {
-            return _timeTables.Find(t => String.Compare(t.Filename, filename, true) == 0);
+            return _timeTables.Find(t => String.Compare(Path.GetFullPath(t.Filename), Path.GetFullPath(filename), true) == 0);
         }
         private TimeTable GetTimeTableForTrain_impl(string kind, string number)
         {
@@ -204,7 +204,7 @@ namespace ZusiOSBridge
         }
         public bool Match(String path)
         {
-            return String.Compare(this.Filename, path, true) == 0;
+            return String.Compare(System.IO.Path.GetFullPath(this.Filename), System.IO.Path.GetFullPath(path), true) == 0;
         }
         protected override void ParseDocument(XDocument doc)
         {
@@ -212,8 +212,7 @@ namespace ZusiOSBridge
             foreach (XElement itemZug in fpls.Elements("Zug"))
             {
                 XElement itemDatei = itemZug.Element("Datei");
-                // Looks up the train in the global list by full path, so the path built here must
-                // match the enumerated file name, compared case-insensitively.
+                // Looks up the train in the global list by full path, compared case-insensitively.
                 String filename = StringHelper.BuildPath(BridgeServiceProvider.ZusiDataPath, LocalHelper.SafeGetAttributeString(itemDatei, "Dateiname"));
 
                 TimeTable trn = TimeTables.GetTimeTableByFile(filename);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using log4net;
 using System.Xml.Linq;
 
@@ -18,6 +19,11 @@ namespace ZusiOSBridge
         public List<Station> Stations
         {
             get { return _stations; }
+        }
+
+        public int TrainCount
+        {
+            get { return _trains.Sum(t => t.Count); }
         }
 
         List<Trains> _trains = new List<Trains>();

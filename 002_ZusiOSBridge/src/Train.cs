@@ -270,8 +270,9 @@ namespace ZusiOSBridge
                 switch (k)
                 {
                     case SoundKind.Gong:
+                        // The gong plays with the next part, so it keeps the cancel for it.
                         gong = true;
-                        break;
+                        continue;
 
                     case SoundKind.Greetings:
                         PlayGreetings(gong, cancel);

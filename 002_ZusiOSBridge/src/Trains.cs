@@ -23,6 +23,7 @@ namespace ZusiOSBridge
 
         public string AnnounceDestinationComplete { get { return _announceDestinationComplete; } }
         public string AnnounceGreetings { get { return _announceGreetings; } }
+        public int Count { get { return _trains.Count; } }
 
         public Trains(Track track, AnnouncementsFile parent, XElement x)
         {

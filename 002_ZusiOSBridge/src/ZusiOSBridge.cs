@@ -33,7 +33,10 @@ namespace ZusiOSBridge
                 if (_server == null)
                 {
                     _server = new BridgeServer();
-                    _server.Start();
+                    if (!_server.Start())
+                    {
+                        Log.Error(_server.StartError);
+                    }
                 }
             }
             catch (Exception e)

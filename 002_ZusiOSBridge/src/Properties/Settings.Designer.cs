@@ -44,5 +44,24 @@ namespace ZusiOSBridge.Properties {
                 return ((global::System.Collections.Specialized.StringCollection)(this["PushPullTrains"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("C:\\Users\\Public\\Documents\\Zusi3\\")]
+        public string ZusiDataPath {
+            get {
+                return ((string)(this["ZusiDataPath"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3." +
+            "org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />")]
+        public global::System.Collections.Specialized.StringCollection FolderBlacklist {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["FolderBlacklist"]));
+            }
+        }
     }
 }

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using ZusiOSBridge;
+
+namespace ZusiOSBridge.Tests
+{
+    public class TrainTests
+    {
+        private static List<string> Play(Train train, bool cancel, params SoundKind[] sounds)
+        {
+            return Sample.Added(() => train.PlaySound(sounds.ToList(), cancel));
+        }
+
+        [Fact]
+        public void PushPullHalvesShareTheSwitchStation()
+        {
+            Train first = Sample.Train("HzL", "88041");
+            Train second = Sample.Train("HzL", "88054");
+
+            Assert.Equal(new[] { "Altheim", "Bergfeld", "Kirchdorf", "Lindenau", "Mittelbach", "Neustadt (Tal)" }, first.Stops.Select(s => s.Station.LongName));
+            Assert.Equal(new[] { "Neustadt (Tal)", "Oberwald" }, second.Stops.Select(s => s.Station.LongName));
+            Assert.Same(first.Stops.Last(), first.Terminus);
+            Assert.Equal("Neustadt (Tal)", second.Origin);
+        }
+
+        [Fact]
+        public void TerminusOffTheRouteIsAnnouncedButNoStop()
+        {
+            Train train = Sample.Train("RB", "12303");
+
+            Assert.Null(train.Terminus.Stop);
+            Assert.False(train.IsLastStationTerminus);
+            Assert.True(train.IsFirstStationOrigin);
+            Assert.Equal(new[] { "train.ogg", "to.ogg", "ZS.ogg" }, Play(train, false, SoundKind.Destination));
+        }
+
+        [Fact]
+        public void DemandStopIsAnnouncedInPlaceOfTheExit()
+        {
+            Train train = Sample.Train("RB", "12301");
+            train.SetNextStop(1);
+            Assert.Equal(new[] { "nextstop.ogg", "KD.ogg", "demandstop_short.ogg" }, Play(train, false, SoundKind.NextStop1));
+
+            train.SetNextStop(2);
+            Assert.Equal(new[] { "nextstop.ogg", "KD.ogg", "demandstop.ogg" }, Play(train, false, SoundKind.NextStop3));
+            Assert.Equal(new[] { "exit_left.ogg" }, Play(train, false, SoundKind.SideOfExitLeft));
+        }
+
+        [Fact]
+        public void ExitSideIsChangedOrNotRepeated()
+        {
+            Train train = Sample.Train("RB", "12301");
+            Assert.True(train.SetNextStop(3));
+            Assert.False(train.SetNextStop(7));
+
+            Assert.Equal(new[] { "nextstop.ogg", "LN.ogg", "exit_left.ogg" }, Play(train, false, SoundKind.NextStop3));
+            Assert.Empty(Play(train, false, SoundKind.SideOfExitLeft));
+            Assert.Equal(new[] { "exit_right_changed.ogg" }, Play(train, false, SoundKind.SideOfExitRight));
+            Assert.Empty(Play(train, false, SoundKind.SideOfExitRight));
+            Assert.Equal(new[] { "exit_right_short.ogg", "exit_right_short.ogg" }, Play(train, false, SoundKind.SideOfExitRightShort, SoundKind.SideOfExitRightShort));
+        }
+
+        [Fact]
+        public void CancelGoesToTheGongAndDropsQueuedSounds()
+        {
+            Train train = Sample.Train("RB", "12301");
+            Play(train, true, SoundKind.CurrentStop);
+            int mark = Sample.Mark();
+            Play(train, false, SoundKind.Greetings, SoundKind.Destination);
+            train.SetNextStop(1);
+
+            Assert.Equal(new[] { "gong.ogg!", "nextstop.ogg", "BF.ogg" }, Play(train, true, SoundKind.Gong, SoundKind.NextStop2));
+            List<string> played = Sample.PlayedUntil(mark, "BF.ogg");
+            Assert.Equal(new[] { "gong.ogg", "nextstop.ogg", "BF.ogg" }, played.Where(s => s != "AH.ogg"));
+        }
+    }
+}
