@@ -323,7 +323,7 @@ namespace ZusiOSBridge
                         AnnounceExitShort(k, cancel);
                         break;
                 }
-                // Only the first entry in the list may cancel what is currently playing.
+                // Only the first part that plays may cancel what is currently playing.
                 cancel = false;
             }
         }
