@@ -10,6 +10,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("98325047-C671-4174-8D81-DEFCD3F03186")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy2
     {
         /// <summary>

@@ -10,6 +10,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("AF230D27-BABA-4E42-ACED-F524F22CFCE2")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwRule
     {
         [DispId(1)]

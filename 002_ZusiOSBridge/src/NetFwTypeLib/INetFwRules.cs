@@ -9,6 +9,7 @@ namespace NetFwTypeLib
     [ComImport]
     [Guid("9C4C6277-5027-441E-AFAE-CA1F542DA009")]
     [TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwRules
     {
         [DispId(2)]
