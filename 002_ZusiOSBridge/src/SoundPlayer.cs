@@ -257,8 +257,12 @@ namespace ZusiOSBridge
 
                         BridgeServer.GetInstance().NotifyClients(BridgeCommands.CMD_DID_PLAY_SOUND);
 
-                        _ogg.Dispose();
-                        _ogg = null;
+                        // Under the lock, so that a cancel never stops a sound being disposed.
+                        lock (_lock)
+                        {
+                            _ogg.Dispose();
+                            _ogg = null;
+                        }
 
                         // Short fixed pause of 80 ms between consecutive sounds.
                         breath.Reset();
@@ -267,6 +271,14 @@ namespace ZusiOSBridge
                     catch (Exception ex)
                     {
                         Log.ErrorFormat("{0}: {1}", item.SoundFile, ex.ToString());
+                        lock (_lock)
+                        {
+                            if (_ogg != null)
+                            {
+                                _ogg.Dispose();
+                                _ogg = null;
+                            }
+                        }
                     }
                 }
                 else
@@ -291,8 +303,8 @@ namespace ZusiOSBridge
             _stopSoundEvent.Set();
         }
         /// <summary>
-        /// Empty file names are ignored. With break_current, pending sounds are dropped and only
-        /// this one stays queued.
+        /// Empty file names are ignored. With break_current, pending sounds are dropped, only this
+        /// one stays queued and the sound playing now is stopped.
         /// </summary>
         private void PlaySound_impl(string soundFile, Double volume, int cutOffFreq, bool break_current)
         {
@@ -307,6 +319,10 @@ namespace ZusiOSBridge
                         _sounds.Clear();
                     }
                     _sounds.Enqueue(new SoundItem(soundFile, volume, cutOffFreq));
+                    if (break_current && _ogg != null)
+                    {
+                        _ogg.Stop();
+                    }
                 }
                 _haveJobsEvent.Set();
             }

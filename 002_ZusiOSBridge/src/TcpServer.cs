@@ -67,15 +67,17 @@ namespace ZusiOSBridge
 
         /// <summary>
         /// Sends the command as a 4-byte value only. GetBuffer may be longer than the data, so the
-        /// count comes from ms.Length.
+        /// count comes from ms.Length. The lock keeps clients from joining or leaving meanwhile.
         /// </summary>
         public void NotifyClients(BridgeCommands cmd, params object[] args) {
             using (MemoryStream ms = new MemoryStream(1024)) {
                 BinaryWriter writer = new BinaryWriter(ms);
                 writer.Write((int)cmd);
                 byte[] buffer = ms.GetBuffer();
-                foreach (ConnectionState st in _connections) {
-                    st.Write(buffer, 0, (int)ms.Length);
+                lock (this) {
+                    foreach (ConnectionState st in _connections) {
+                        st.Write(buffer, 0, (int)ms.Length);
+                    }
                 }
             }
         }
@@ -128,25 +130,33 @@ namespace ZusiOSBridge
             {
                 if (_listener == null) return;
 
-                Socket conn = _listener.EndAccept(ar);
-
-                // Over the limit, the client gets a busy message and the socket is closed;
-                // accepting continues.
-                if (_connections.Count >= _maxConnections)
+                // A failed accept, or a refused client that is already gone, is only logged.
+                try
                 {
-                    string msg = "SE001: server busy";
-                    conn.Send(Encoding.UTF8.GetBytes(msg),0,msg.Length,SocketFlags.None);
-                    conn.Shutdown(SocketShutdown.Both);
-                    conn.Close();
+                    Socket conn = _listener.EndAccept(ar);
+
+                    // Over the limit, the client gets a busy message and the socket is closed;
+                    // accepting continues.
+                    if (_connections.Count >= _maxConnections)
+                    {
+                        string msg = "SE001: server busy";
+                        conn.Send(Encoding.UTF8.GetBytes(msg),0,msg.Length,SocketFlags.None);
+                        conn.Shutdown(SocketShutdown.Both);
+                        conn.Close();
+                    }
+                    else
+                    {
+                        ConnectionState state = new ConnectionState(conn,this,(TcpServiceProvider)_provider.Clone());
+                        _connections.Add(state);
+
+                        // The provider's accept handler runs on the thread pool so this lock is not
+                        // held during client setup.
+                        ThreadPool.QueueUserWorkItem(AcceptConnection,state);
+                    }
                 }
-                else
+                catch (SocketException ex)
                 {
-                    ConnectionState state = new ConnectionState(conn,this,(TcpServiceProvider)_provider.Clone());
-                    _connections.Add(state);
-
-                    // The provider's accept handler runs on the thread pool so this lock is not
-                    // held during client setup.
-                    ThreadPool.QueueUserWorkItem(AcceptConnection,state);
+                    Log.Error(ex.ToString());
                 }
                 // Re-arms accept; without it only one connection would ever be accepted.
                 _listener.BeginAccept(ConnectionReady,null);

@@ -252,7 +252,7 @@ namespace ZusiOSBridge
             String root = BridgeServiceProvider.ZusiDataPath + "Timetables\\";
             foreach (String filename in System.IO.Directory.EnumerateFiles(root, "*.fpn", System.IO.SearchOption.AllDirectories))
             {
-                if (String.Compare(filename, @"C:\Users\Public\Documents\Zusi3\Timetables\Deutschland\Marschbahn\Eiderstedtquerbahn.fpn", true) == 0)
+                if (String.Compare(filename, root + @"Deutschland\Marschbahn\Eiderstedtquerbahn.fpn", true) == 0)
                 {
                     continue;
                 }

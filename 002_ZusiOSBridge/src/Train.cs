@@ -55,8 +55,8 @@ namespace ZusiOSBridge
         public bool IsLastStationTerminus
         {
             // Reference comparison: a terminus made from a Destination name that matches no stop
-            // is never the last stop.
-            get { return _terminus == _stops.Last(); }
+            // is never the last stop, nor is a train without stops or terminus.
+            get { return _terminus != null && _terminus == _stops.LastOrDefault(); }
         }
 
         public string Number
@@ -195,8 +195,8 @@ namespace ZusiOSBridge
             else
             {
                 TimeTableStop stop = _stops.FirstOrDefault();
-                // Throws if no stop was matched, since stop is then null.
-                _isFirstStationOrigin = (String.Compare(stop.Station.LongName, _origin, true) == 0 || String.Compare(stop.Station.ShortName, _origin, true) == 0);
+                // Without a matched stop the origin is not the first station.
+                _isFirstStationOrigin = stop != null && (String.Compare(stop.Station.LongName, _origin, true) == 0 || String.Compare(stop.Station.ShortName, _origin, true) == 0);
             }
 
             if (String.IsNullOrEmpty(destination))
@@ -221,15 +221,16 @@ namespace ZusiOSBridge
                 else
                 {
                     int nDest = 0;
+                    TimeTableStop last = _stops.LastOrDefault();
                     // nDest only says whether the name matched the last stop's long or short name;
                     // both give the same result.
-                    if (String.Compare(destination, _stops.Last().Station.LongName, true) == 0)
+                    if (last != null && String.Compare(destination, last.Station.LongName, true) == 0)
                         nDest = 1;
-                    else if (String.Compare(destination, _stops.Last().Station.ShortName, true) == 0)
+                    else if (last != null && String.Compare(destination, last.Station.ShortName, true) == 0)
                         nDest = 2;
-                    // A destination off this route becomes a stand-alone terminus with no
-                    // timetable item.
-                    _terminus = (nDest == 0) ? TimeTableStop.CreateTerminus(destination) : _stops.Last();
+                    // A destination off this route, or of a train without matched stops, becomes a
+                    // stand-alone terminus with no timetable item.
+                    _terminus = (nDest == 0) ? TimeTableStop.CreateTerminus(destination) : last;
                 }
             }
 
@@ -455,7 +456,7 @@ namespace ZusiOSBridge
             }
             else if (String.Compare(v, "%destination%", true) == 0)
             {
-                return String.Format("{0}", _terminus.Station.Announce);
+                return _terminus != null ? String.Format("{0}", _terminus.Station.Announce) : null;
             }
             else if (String.Compare(v, "%viabefore%", true) == 0)
             {
@@ -485,8 +486,10 @@ namespace ZusiOSBridge
             string destination = _group.AnnounceDestinationComplete;
             if (String.IsNullOrEmpty(destination))
             {
-                // Fallback with no group text: generic train, "to", then the terminus. Throws when
-                // _terminus is null.
+                // Fallback with no group text: generic train, "to", then the terminus; nothing is
+                // announced without a terminus.
+                if (_terminus == null)
+                    return;
                 destination = String.Format("{0}|{1}|{2}", BridgeServiceProvider.BasicData[BasicAnnouncements.AnnounceGenericTrainFile], BridgeServiceProvider.BasicData[BasicAnnouncements.AnnounceToFile], _terminus.Station.Announce);
             }
             if (gong)

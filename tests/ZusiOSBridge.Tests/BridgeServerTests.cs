@@ -103,6 +103,14 @@ namespace ZusiOSBridge.Tests
                 {
                     clients.Add(new TcpClient("127.0.0.1", Sample.Port));
                 }
+                // The server is held until this one has reset, so the busy message meets a reset
+                // connection; accepting must go on.
+                lock (server)
+                {
+                    TcpClient reset = new TcpClient("127.0.0.1", Sample.Port);
+                    reset.LingerState = new LingerOption(true, 0);
+                    reset.Close();
+                }
                 using (TcpClient eleventh = new TcpClient("127.0.0.1", Sample.Port))
                 {
                     eleventh.ReceiveTimeout = 5000;

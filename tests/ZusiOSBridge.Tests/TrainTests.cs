@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using ZusiOSBridge;
 
@@ -36,6 +39,25 @@ namespace ZusiOSBridge.Tests
         }
 
         [Fact]
+        public void TrainWithoutMatchedStopsIsReadAndAnnouncesNoTerminus()
+        {
+            string zda = Path.Combine(Path.GetTempPath(), "Fernbahn.zda");
+            File.WriteAllText(zda, @"<Announcements><Track><Station Name=""Fernstadt"">Fernstadt</Station>
+  <Trains Timetable=""Timetables\Deutschland\Talbahn\Talbahn.fpn"">
+    <Train Type=""RB"" Number=""12301"" Origin=""Altheim"" Destination=""Zielstadt"" /><Train Type=""RB"" Number=""99999"" />
+  </Trains></Track></Announcements>");
+            AnnouncementsFile file = new AnnouncementsFile(zda);
+            file.Parse();
+
+            Train offRoute = file.FindTrain("RB", "12301");
+            Assert.False(offRoute.IsFirstStationOrigin);
+            Assert.Equal("Zielstadt", offRoute.Terminus.Station.LongName);
+            Train withoutTimetable = file.FindTrain("RB", "99999");
+            Assert.False(withoutTimetable.IsLastStationTerminus);
+            Assert.Empty(Play(withoutTimetable, false, SoundKind.Destination));
+        }
+
+        [Fact]
         public void DemandStopIsAnnouncedInPlaceOfTheExit()
         {
             Train train = Sample.Train("RB", "12301");
@@ -65,14 +87,18 @@ namespace ZusiOSBridge.Tests
         public void CancelGoesToTheGongAndDropsQueuedSounds()
         {
             Train train = Sample.Train("RB", "12301");
-            Play(train, true, SoundKind.CurrentStop);
+            // The greetings last 3 s; the cancel cuts them off while they play.
+            Play(train, true, SoundKind.Greetings);
+            Thread.Sleep(300);
             int mark = Sample.Mark();
-            Play(train, false, SoundKind.Greetings, SoundKind.Destination);
+            Play(train, false, SoundKind.Destination);
             train.SetNextStop(1);
 
+            Stopwatch clock = Stopwatch.StartNew();
             Assert.Equal(new[] { "gong.ogg!", "nextstop.ogg", "BF.ogg" }, Play(train, true, SoundKind.Gong, SoundKind.NextStop2));
             List<string> played = Sample.PlayedUntil(mark, "BF.ogg");
-            Assert.Equal(new[] { "gong.ogg", "nextstop.ogg", "BF.ogg" }, played.Where(s => s != "AH.ogg"));
+            Assert.Equal(new[] { "gong.ogg", "nextstop.ogg", "BF.ogg" }, played);
+            Assert.InRange(clock.ElapsedMilliseconds, 0, 2000);
         }
     }
 }
