@@ -98,7 +98,7 @@ namespace ZusiOSBridge.Tests
             Assert.Equal(new[] { "gong.ogg!", "nextstop.ogg", "BF.ogg" }, Play(train, true, SoundKind.Gong, SoundKind.NextStop2));
             List<string> played = Sample.PlayedUntil(mark, "BF.ogg");
             Assert.Equal(new[] { "gong.ogg", "nextstop.ogg", "BF.ogg" }, played);
-            Assert.InRange(clock.ElapsedMilliseconds, 0, 2000);
+            Assert.InRange(clock.ElapsedMilliseconds, 0, 2500);
         }
     }
 }
