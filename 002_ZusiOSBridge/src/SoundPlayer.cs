@@ -317,12 +317,9 @@ namespace ZusiOSBridge
                     if (break_current)
                     {
                         _sounds.Clear();
+                        if (_ogg != null) _ogg.Stop();
                     }
                     _sounds.Enqueue(new SoundItem(soundFile, volume, cutOffFreq));
-                    if (break_current && _ogg != null)
-                    {
-                        _ogg.Stop();
-                    }
                 }
                 _haveJobsEvent.Set();
             }
