@@ -50,7 +50,7 @@ namespace ZusiOSBridge
         private int IsPushPullTrain_impl(String kind, String number)
         {
             int index;
-            PushPullTrain item = Find_impl(kind, number, out index);
+            Find_impl(kind, number, out index);
             return index;
         }
         public static PushPullTrain Find(String kind, String number, out int index)

@@ -107,9 +107,8 @@ namespace ZusiOSBridge
                 _listener.Close();
                 _listener = null;
 
-                foreach(Object st in _connections)
+                foreach(ConnectionState state in _connections)
                 {
-                    ConnectionState state = st as ConnectionState;
                     try {
                         state.OnDropConnection();
                     }
