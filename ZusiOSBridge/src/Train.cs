@@ -671,8 +671,8 @@ namespace ZusiOSBridge
                 string p = StringHelper.IsFullPath(s) ? s : StringHelper.BuildPath(_parent.Path, s);
                 if (outdoor)
                 {
-                    // Outdoor sounds go through the overload with extra values 1.0 and 1550.
-                    SoundPlayer.PlaySound(p, 1.0, 1550, stop);
+                    // Outdoor sounds play at full volume, filtered at 1550 Hz.
+                    SoundPlayer.PlaySound(p, SoundPlayer.MAX_VOLUME, 1550, stop);
                 }
                 else
                 {
