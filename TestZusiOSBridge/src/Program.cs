@@ -32,9 +32,9 @@ namespace TestZusiOSBridge
                 if (string.Compare(filename, "zugtypen", true) == 0)
                     continue;
 
-                var file1 = new AnnouncementsFile(file);
-                file1.Parse();
-                _files.Add(file1);
+                var announcementsFile = new AnnouncementsFile(file);
+                announcementsFile.Parse();
+                _files.Add(announcementsFile);
             }
 
             // Only passenger trains are checked.

@@ -131,7 +131,7 @@ namespace ZusiOSBridge
 
             // nSubPos tells which part of a push-pull pair this train is: 0 none, 1 the first
             // part, 2 the second part.
-            PushPullTrain go = PushPullTrains.Find(_type, _number, out int nSubPos);
+            PushPullTrain pushPullTrain = PushPullTrains.Find(_type, _number, out int nSubPos);
             TimeTable tt = null;
             string path = StringHelper.BuildPath(BridgeServiceProvider.ZusiDataPath, relTimeTableFile);
             TimeTableContainer ttc = TimeTableContainers.GetTimeTableContainer(path);
@@ -139,8 +139,8 @@ namespace ZusiOSBridge
             {
                 // The second part has no timetable of its own, so the first part's kind and number
                 // are looked up instead.
-                string kind = nSubPos == 2 ? go.FirstKind : _type;
-                string number = nSubPos == 2 ? go.FirstNumber : _number;
+                string kind = nSubPos == 2 ? pushPullTrain.FirstKind : _type;
+                string number = nSubPos == 2 ? pushPullTrain.FirstNumber : _number;
                 tt = ttc.GetTimeTableForTrain(kind, number, TimeTableSearchOptions.None);
                 if (tt == null)
                 {
@@ -169,9 +169,9 @@ namespace ZusiOSBridge
                 if (s != null)
                 {
                     // Only matched stations count towards n. The first part keeps stops up to and
-                    // including index go.Terminus, the second keeps them from there on, so both
-                    // share the switch station.
-                    if (nSubPos == 0 || (nSubPos == 1 && n <= go.Terminus) || (nSubPos == 2 && n >= go.Terminus))
+                    // including index pushPullTrain.Terminus, the second keeps them from there on,
+                    // so both share the switch station.
+                    if (nSubPos == 0 || (nSubPos == 1 && n <= pushPullTrain.Terminus) || (nSubPos == 2 && n >= pushPullTrain.Terminus))
                         _stops.Add(new TimeTableStop(stop, s));
                     ++n;
                 }
