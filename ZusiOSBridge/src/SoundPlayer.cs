@@ -242,7 +242,7 @@ namespace ZusiOSBridge
                     try
                     {
                         _ogg = new OggSound(item);
-                        _ogg.PlaybackStopped += _wave_PlaybackStopped;
+                        _ogg.PlaybackStopped += _ogg_PlaybackStopped;
                         // Cleared before Play so a stop signal left over from an earlier sound
                         // cannot end this wait early.
                         _stopSoundEvent.Reset();
@@ -298,7 +298,7 @@ namespace ZusiOSBridge
                 _ogg = null;
             }
         }
-        private void _wave_PlaybackStopped(object sender, StoppedEventArgs e)
+        private void _ogg_PlaybackStopped(object sender, StoppedEventArgs e)
         {
             _stopSoundEvent.Set();
         }
