@@ -452,11 +452,11 @@ namespace ZusiOSBridge
         {
             if (String.Compare(v, "%to%", true) == 0)
             {
-                return String.Format("{0}", BridgeServiceProvider.BasicData[BasicAnnouncements.AnnounceToFile]);
+                return BridgeServiceProvider.BasicData[BasicAnnouncements.AnnounceToFile];
             }
             else if (String.Compare(v, "%destination%", true) == 0)
             {
-                return _terminus != null ? String.Format("{0}", _terminus.Station.Announce) : null;
+                return _terminus != null ? _terminus.Station.Announce : null;
             }
             else if (String.Compare(v, "%viabefore%", true) == 0)
             {
