@@ -533,7 +533,6 @@ namespace ZusiOSBridge
                 SoundPlayer.PlaySound(BridgeServiceProvider.BasicData[BasicAnnouncements.AnnounceNextStopFile], stop);
                 Station s = next.Station;
                 SoundPlayer.PlaySound(s.Announce, false);
-                // Throws for a stand-alone terminus, whose Stop is null.
                 if (next.Stop.StopOnDemand || next.Station.IsDemandStop)
                 {
                     SoundPlayer.PlaySound(BridgeServiceProvider.BasicData[BasicAnnouncements.DemandStopAnnounceShort]);
