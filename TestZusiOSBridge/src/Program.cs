@@ -13,7 +13,7 @@ namespace TestZusiOSBridge
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static List<AnnouncementsFile> _files = new List<AnnouncementsFile>();
-        private static Dictionary<string, List<MissingTrain>> _misings = new Dictionary<string, List<MissingTrain>>(); 
+        private static Dictionary<string, List<MissingTrain>> _missings = new Dictionary<string, List<MissingTrain>>(); 
 
         static void Main(string[] args)
         {
@@ -43,13 +43,13 @@ namespace TestZusiOSBridge
 
             // Counts entries, not trains, so a split number may add more than one.
             int cnt = 0;
-            foreach (var kvp in _misings)
+            foreach (var kvp in _missings)
             {
                 Log.Debug("*----*----*----*----*----*----*----*----*----*----*----*----*----*----*----*----*----*");
                 Log.DebugFormat("Ordner {0}", kvp.Key);
-                foreach (var misingTrain in kvp.Value)
+                foreach (var missingTrain in kvp.Value)
                 {
-                    Log.DebugFormat("Zug ohne ZDA-Eintrag: {0} {1}", misingTrain.Kind, misingTrain.Number);
+                    Log.DebugFormat("Zug ohne ZDA-Eintrag: {0} {1}", missingTrain.Kind, missingTrain.Number);
                     cnt++;
                 }
             }
@@ -77,13 +77,13 @@ namespace TestZusiOSBridge
                 // Entries are grouped by the folder that holds the timetable file.
                 var tableFolder = Path.GetDirectoryName(tt.Filename);
                 List<MissingTrain> missings;
-                if (_misings.ContainsKey(tableFolder))
-                    missings = _misings[tableFolder];
+                if (_missings.ContainsKey(tableFolder))
+                    missings = _missings[tableFolder];
                 else
                 {
                     missings = new List<MissingTrain>();
                     // The list is created once per folder and then filled in place.
-                    _misings[tableFolder] = missings;
+                    _missings[tableFolder] = missings;
                 }
                 missings.Add(new MissingTrain {Filename = tt.Filename, Kind = typ, Number = number});
             }
